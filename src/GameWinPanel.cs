@@ -136,7 +136,8 @@ namespace FENTEDOR.Game.DDL
 
             // Unlocks the next level here whatever the star gate says; only the Next button is
             // held back.
-            MapData.GetInstance().GetLevelData(GlobalValues.level + 1).Locked = false;
+            if (GlobalValues.level < MapData.GetInstance().GetLevelList().Count)
+                MapData.GetInstance().GetLevelData(GlobalValues.level + 1).Locked = false;
             MapData.GetInstance().Save();
         }
     }
