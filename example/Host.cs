@@ -81,7 +81,14 @@ namespace FENTEDOR.Game.Example
                 Console.WriteLine("the button is disabled");
                 return;
             }
-            method.Invoke(component, BindingFlags.DoNotWrapExceptions, null, args, null);
+            try
+            {
+                method.Invoke(component, BindingFlags.DoNotWrapExceptions, null, args, null);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("bad argument: " + e.Message);
+            }
             Engine.Step(FrameTime);
         }
 

@@ -224,10 +224,20 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>
+        /// As in Unity, an exception in a script is logged and the frame goes on.
+        /// </summary>
         internal void Call(string method)
         {
-            GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes)
-                ?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
+            try
+            {
+                GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes)
+                    ?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(GetType().Name + "." + method + ": " + e.Message);
+            }
         }
     }
 
@@ -343,8 +353,6 @@ namespace UnityEngine
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-
-        public override string ToString() => $"({x}, {y})";
     }
 
     public struct Vector3
