@@ -106,7 +106,8 @@ namespace FENTEDOR.Game.Example
             }
             for (int i = 0; i <= cells.Length; i++)
             {
-                Vector3 point = Camera.main.WorldToScreenPoint(FruitAt(cells[Math.Min(i, cells.Length - 1)]).transform.position);
+                Dot dot = FruitAt(cells[Math.Min(i, cells.Length - 1)]);
+                Vector3 point = dot == null ? Input.mousePosition : Camera.main.WorldToScreenPoint(dot.transform.position);
                 Input.SetPointer(point, i == 0, i < cells.Length, i == cells.Length);
                 Engine.Step(FrameTime);
             }
