@@ -106,6 +106,7 @@ namespace FENTEDOR.Game.Example
             }
             for (int i = 0; i <= cells.Length; i++)
             {
+                // A fruit can leave its cell mid-drag when an earlier link's fruits fall; the pointer then stays put.
                 Dot dot = FruitAt(cells[Math.Min(i, cells.Length - 1)]);
                 Vector3 point = dot == null ? Input.mousePosition : Camera.main.WorldToScreenPoint(dot.transform.position);
                 Input.SetPointer(point, i == 0, i < cells.Length, i == cells.Length);
