@@ -33,9 +33,10 @@ namespace FENTEDOR.Game.DDL
         // Use this for initialization
         private void Start()
         {
-            // FruitMap is static, so it is cleared first so dots from a previous level do not stay
-            // in it.
+            // FruitMap and DestroyListPos are static, so they are cleared first so dots and refills
+            // from a previous level do not stay in them.
             GlobalValues.FruitMap.Clear();
+            DestroyListPos.Clear();
 
             //Random Fruit
             for (int i = 0; i < 7; i++)
