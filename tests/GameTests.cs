@@ -23,11 +23,10 @@ namespace FENTEDOR.Game.Tests
             Launch();
         }
 
-        // A new start of the program: the cached level data and the refill queue are gone and the main menu opens.
+        // A new start of the program: the cached level data is gone and the main menu opens.
         private static void Launch()
         {
             typeof(MapData).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            DotSpawn.DestroyListPos.Clear();
             Host.Start();
         }
 
