@@ -39,7 +39,7 @@ namespace FENTEDOR.Game.DDL
 
         private GameObject selectedObj;
         private GameObject elementObj;
-        private bool isDesing;
+        private bool isDestroying;
 
         #region Unity Function
 
@@ -77,19 +77,19 @@ namespace FENTEDOR.Game.DDL
         }
 
         /// <summary>
-        /// isDesing stops a second run. Powers call DotDestroy on neighbours that can reach back to
-        /// this dot, and without the guard the chain would recurse and score twice.
+        /// isDestroying stops a second run. Powers call DotDestroy on neighbours that can reach back
+        /// to this dot, and without the guard the chain would recurse and score twice.
         /// </summary>
         public void DotDestroy()
         {
-            if (isDesing)
+            if (isDestroying)
             {
                 return;
             }
 
             // isDestroy is set before the power runs so the power loops skip this dot.
             isDestroy = true;
-            isDesing = true;
+            isDestroying = true;
 
             switch (powerType)
             {
@@ -163,7 +163,7 @@ namespace FENTEDOR.Game.DDL
         private void ShowScore(int score)
         {
             Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
-            GameObject sText = (GameObject)Instantiate(scoreText);
+            GameObject sText = Instantiate(scoreText);
             sText.transform.SetParent(GameUI.instance.transform);
             sText.transform.position = screenPos;
             Text t = sText.GetComponent<Text>();
@@ -218,9 +218,9 @@ namespace FENTEDOR.Game.DDL
             AudioManager.Play(AudioResource.instance.GetAudioClip(Constant.AUDIO_CLEAR1));
             foreach (GameObject dotobj in GlobalValues.FruitMap)
             {
-                Vector2 posX = dotobj.GetComponent<Dot>().positionMap;
+                Vector2 posMap = dotobj.GetComponent<Dot>().positionMap;
                 // Clears the 3x3 block centred on this dot, with each distance below 2.
-                if (Mathf.Abs(posX.x - positionMap.x) < 2 && Mathf.Abs(posX.y - positionMap.y) < 2 && !dotobj.GetComponent<Dot>().isDestroy)
+                if (Mathf.Abs(posMap.x - positionMap.x) < 2 && Mathf.Abs(posMap.y - positionMap.y) < 2 && !dotobj.GetComponent<Dot>().isDestroy)
                 {
                     dotobj.GetComponent<Dot>().DotDestroy();
                 }
@@ -309,9 +309,9 @@ namespace FENTEDOR.Game.DDL
             // Uses the enum value as the index, so FruitPowerEffect must be in enum order: Power1
             // is at 0, Power6 at 5.
             int ptIndex = (int)pt;
-            GameObject PowerEffect = Instantiate(FruitPowerEffect[ptIndex], new Vector3(transform.position.x, transform.position.y, 0.003f), FruitPowerEffect[ptIndex].transform.rotation) as GameObject;
-            PowerEffect.transform.parent = transform;
-            PowerEffect.GetComponent<Animator>().enabled = true;
+            GameObject powerEffect = Instantiate(FruitPowerEffect[ptIndex], new Vector3(transform.position.x, transform.position.y, 0.003f), FruitPowerEffect[ptIndex].transform.rotation);
+            powerEffect.transform.parent = transform;
+            powerEffect.GetComponent<Animator>().enabled = true;
         }
 
         /// <summary>
