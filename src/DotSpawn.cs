@@ -24,8 +24,6 @@ namespace FENTEDOR.Game.DDL
         /// </summary>
         public static List<Vector2> DestroyListPos = new List<Vector2>();
 
-        private int temp;
-
         private int id;
         private int dotIndex;
         private int[] posy = new int[7];
@@ -46,15 +44,15 @@ namespace FENTEDOR.Game.DDL
                     // Picks one of the first five entries of GlobalValues.FruitCollect, so that
                     // array needs at least five types. Each type value indexes dotColors at type -
                     // 1.
-                    temp = Random.Range(0, 5);
-                    dot.transform.Find("Element").GetComponent<SpriteRenderer>().color = dotColors[GlobalValues.FruitCollect[temp] - 1];
-                    dot.transform.Find("Selected").GetComponent<SpriteRenderer>().color = dotColors[GlobalValues.FruitCollect[temp] - 1];
-                    dot.GetComponent<Dot>().type = GlobalValues.FruitCollect[temp];
+                    int fruitIndex = Random.Range(0, 5);
+                    dot.transform.Find("Element").GetComponent<SpriteRenderer>().color = dotColors[GlobalValues.FruitCollect[fruitIndex] - 1];
+                    dot.transform.Find("Selected").GetComponent<SpriteRenderer>().color = dotColors[GlobalValues.FruitCollect[fruitIndex] - 1];
+                    dot.GetComponent<Dot>().type = GlobalValues.FruitCollect[fruitIndex];
                     dot.GetComponent<Dot>().positionMap = new Vector2(i, j);
 
                     // Dots start above the board, 0.9 apart per row, starting at 6.5.
                     Vector3 pos = new Vector3(localposx[i], 6.5f + (j * 0.9f), -1);
-                    GameObject dotobj = (GameObject)Instantiate(dot);
+                    GameObject dotobj = Instantiate(dot);
                     dotobj.name = (dotIndex++).ToString();
                     dotobj.transform.parent = screenscale.transform;
                     dotobj.transform.localPosition = pos;
@@ -107,10 +105,10 @@ namespace FENTEDOR.Game.DDL
 
         private void FruitSpawn(GameObject objSpawn, Vector2 posMap)
         {
-            int temp = Random.Range(0, 5);
-            objSpawn.transform.Find("Element").GetComponent<SpriteRenderer>().color = dotColors[GlobalValues.FruitCollect[temp] - 1];
-            objSpawn.transform.Find("Selected").GetComponent<SpriteRenderer>().color = dotColors[GlobalValues.FruitCollect[temp] - 1];
-            objSpawn.GetComponent<Dot>().type = GlobalValues.FruitCollect[temp];
+            int fruitIndex = Random.Range(0, 5);
+            objSpawn.transform.Find("Element").GetComponent<SpriteRenderer>().color = dotColors[GlobalValues.FruitCollect[fruitIndex] - 1];
+            objSpawn.transform.Find("Selected").GetComponent<SpriteRenderer>().color = dotColors[GlobalValues.FruitCollect[fruitIndex] - 1];
+            objSpawn.GetComponent<Dot>().type = GlobalValues.FruitCollect[fruitIndex];
             // The new fruit takes the row after the fruits already counted in that column; with 6
             // fruits present it goes to row 6.
             int count = 0;
@@ -125,11 +123,11 @@ namespace FENTEDOR.Game.DDL
 
             // Each extra refill in the same column starts 1.3 higher, so spawned fruits stack
             // instead of overlapping: 6.5, 7.8, 9.1.
-            Vector3 pos = new Vector3(localposx[((int)posMap.x)], 6.5f + (1.3f * posy[((int)posMap.x)]), objSpawn.transform.position.z);
-            GameObject spawned = (GameObject)Instantiate(objSpawn);
+            Vector3 pos = new Vector3(localposx[(int)posMap.x], 6.5f + (1.3f * posy[(int)posMap.x]), objSpawn.transform.position.z);
+            GameObject spawned = Instantiate(objSpawn);
             spawned.name = (dotIndex++).ToString();
             spawned.transform.parent = screenscale.transform;
-            spawned.transform.localScale = new Vector3(1, 1, 1);
+            spawned.transform.localScale = Vector3.one;
             spawned.transform.localPosition = pos;
             GlobalValues.FruitMap.Add(spawned);
         }
