@@ -67,28 +67,28 @@ namespace FENTEDOR.Game.DDL
 
             // The total is read after DataSave, so the stars just earned on this level already
             // count toward the gate.
-            int currentStrs = GameManager.instance.GetStarsCount();
+            int currentStars = GameManager.instance.GetStarsCount();
             // Milestone levels keep Next disabled until the star total reaches the threshold, 50
             // more stars per 20 levels.
-            if (GlobalValues.level == 20 && currentStrs < 50) btnNextLevel.interactable = false;
-            if (GlobalValues.level == 40 && currentStrs < 100) btnNextLevel.interactable = false;
-            if (GlobalValues.level == 60 && currentStrs < 150) btnNextLevel.interactable = false;
-            if (GlobalValues.level == 80 && currentStrs < 200) btnNextLevel.interactable = false;
+            if (GlobalValues.level == 20 && currentStars < 50) btnNextLevel.interactable = false;
+            if (GlobalValues.level == 40 && currentStars < 100) btnNextLevel.interactable = false;
+            if (GlobalValues.level == 60 && currentStars < 150) btnNextLevel.interactable = false;
+            if (GlobalValues.level == 80 && currentStars < 200) btnNextLevel.interactable = false;
         }
 
         private void ShowStars(int num)
         {
-            Debug.Log("Show Starts " + num);
+            Debug.Log("Show Stars " + num);
 
             var start = 1;
 
             // num must not exceed stars.Length; the Stars values set in Show stay in 1 to 3.
             for (int i = 0; i < num; i++)
             {
-                stars[i].gameObject.SetActive(true);
+                stars[i].SetActive(true);
                 stars[i].transform.localScale = Vector3.zero;
                 // The first star appears after 1 second and each next one 0.5 seconds later.
-                stars[i].transform.DOScale(1, 0.5f).SetEase(Ease.OutBack).SetDelay(start + i * 0.5f).SetEase(Ease.OutBack);
+                stars[i].transform.DOScale(1, 0.5f).SetEase(Ease.OutBack).SetDelay(start + i * 0.5f);
             }
         }
 

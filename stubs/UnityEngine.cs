@@ -133,8 +133,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)components[0];
 
-        public GameObject gameObject => this;
-
         public void SetActive(bool value)
         {
             activeSelf = value;
