@@ -31,12 +31,12 @@ namespace FENTEDOR.Game.DDL
                 if (string.IsNullOrEmpty(PlayerPrefs.GetString(Constant.MAPDATA, string.Empty)))
                 {
                     // Create new Dummy Data.
-                    instance = CreateFromDefalut();
+                    instance = CreateFromDefault();
                 }
                 else
                 {
                     // Deserialize json data.
-                    instance = CreateFormJSON();
+                    instance = CreateFromJson();
                 }
             }
 
@@ -381,27 +381,27 @@ namespace FENTEDOR.Game.DDL
 
             // Only the first 20 levels have listed targets; later levels are derived from the last
             // entry.
-            List<int> TargetScore = new List<int>();
-            TargetScore.Add(1500);
-            TargetScore.Add(1600);
-            TargetScore.Add(1700);
-            TargetScore.Add(1800);
-            TargetScore.Add(2000);
-            TargetScore.Add(2200);
-            TargetScore.Add(2300);
-            TargetScore.Add(2600);
-            TargetScore.Add(2900);
-            TargetScore.Add(3000);
-            TargetScore.Add(3200);
-            TargetScore.Add(3300);
-            TargetScore.Add(3600);
-            TargetScore.Add(3800);
-            TargetScore.Add(4000);
-            TargetScore.Add(4200);
-            TargetScore.Add(4300);
-            TargetScore.Add(4400);
-            TargetScore.Add(4500);
-            TargetScore.Add(4600);
+            List<int> targetScores = new List<int>();
+            targetScores.Add(1500);
+            targetScores.Add(1600);
+            targetScores.Add(1700);
+            targetScores.Add(1800);
+            targetScores.Add(2000);
+            targetScores.Add(2200);
+            targetScores.Add(2300);
+            targetScores.Add(2600);
+            targetScores.Add(2900);
+            targetScores.Add(3000);
+            targetScores.Add(3200);
+            targetScores.Add(3300);
+            targetScores.Add(3600);
+            targetScores.Add(3800);
+            targetScores.Add(4000);
+            targetScores.Add(4200);
+            targetScores.Add(4300);
+            targetScores.Add(4400);
+            targetScores.Add(4500);
+            targetScores.Add(4600);
 
             // Create Level Data
             for (int i = 0; i < 100; i++)
@@ -415,7 +415,7 @@ namespace FENTEDOR.Game.DDL
 
                 if (i < 20)
                 {
-                    ld.TargetScore = TargetScore[i];
+                    ld.TargetScore = targetScores[i];
                     ld.Fruits = fruits[i];
                 }
                 else
@@ -423,7 +423,7 @@ namespace FENTEDOR.Game.DDL
                     ld.Fruits = fruits[i];
                     // From level 21 on the target rises by 100 per level from 4600: level 21 is
                     // 4600, level 22 is 4700, level 100 is 12500.
-                    ld.TargetScore = TargetScore[19] + (i - 20) * 100;
+                    ld.TargetScore = targetScores[19] + (i - 20) * 100;
                 }
 
                 ld.Stars = 0;
@@ -448,7 +448,7 @@ namespace FENTEDOR.Game.DDL
         /// <summary>
         /// Create new Dummy Data.
         /// </summary>
-        private static MapData CreateFromDefalut()
+        private static MapData CreateFromDefault()
         {
             MapData mapData = new MapData();
             mapData.LoadDefaultData();
@@ -459,7 +459,7 @@ namespace FENTEDOR.Game.DDL
         /// <summary>
         /// Deserialize json data.
         /// </summary>
-        private static MapData CreateFormJSON()
+        private static MapData CreateFromJson()
         {
             string mapDataJson = PlayerPrefs.GetString(Constant.MAPDATA);
             // The result depends on the stored JSON; the list may differ from the 100 defaults if

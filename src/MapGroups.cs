@@ -16,20 +16,20 @@ namespace FENTEDOR.Game.DDL
 		{
 			LevelInfo[] levelInfos = GetComponentsInChildren<LevelInfo> ();
 			// 从json读取关卡数据
-			var LevelList = MapData.GetInstance ().GetLevelList ();
+			var levelList = MapData.GetInstance ().GetLevelList ();
 			int activeIndex = 0;
 			// UI and data are paired by index, so any count mismatch skips all setup.
-			if (levelInfos.Length != LevelList.Count) {
+			if (levelInfos.Length != levelList.Count) {
 				Debug.LogError ("level data can't match with level UI.");
 				return;
 			}
 			for (int i = 0; i < levelInfos.Length; i++) {
 				// activeIndex ends as the highest unlocked level.
-				if ((!LevelList [i].Locked) && i > activeIndex) {
+				if ((!levelList [i].Locked) && i > activeIndex) {
 					activeIndex = i;
 				}
-				levelInfos [i].SetLockStatus (LevelList [i].Locked);
-				levelInfos [i].SetStarNum (LevelList [i].Stars);
+				levelInfos [i].SetLockStatus (levelList [i].Locked);
+				levelInfos [i].SetStarNum (levelList [i].Stars);
 			}
 
 			// the star to unlock a new group
